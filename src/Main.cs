@@ -1,0 +1,27 @@
+using UnityEngine;
+using System.Collections;
+
+public class Main : MonoBehaviour {
+    public GameObject oneTerrain;
+    public ArrayList theTerrain = new ArrayList();
+
+    /// <summary>
+    /// Places 12 terrain copies one unit apart at x 0 to 11 and keeps them in theTerrain.
+    /// </summary>
+    void CreateBlock()
+    {
+        for (int i = 0; i < 12; i++) {
+            GameObject temp = Instantiate(oneTerrain, Vector3.right * i, Quaternion.identity) as GameObject;
+            theTerrain.Add(temp);
+        }
+    }
+
+    void Start()
+    {
+        CreateBlock();
+    }
+
+    void Update()
+    {
+    }
+}

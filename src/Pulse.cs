@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class Pulse : MonoBehaviour
+{
+    public Vector3[] pulsePoints;
+    public float[] pulseInterval;
+
+    public bool smooth;
+
+	void Start ()
+    {
+        repeatScalingActions(null);
+    }
+
+    // pulse the object repeatedly
+    void repeatScalingActions(Object obj)
+    {
+        if(pulsePoints == null || pulsePoints.Length == 0)
+        {
+            return;
+        }
+
+        SequenceAction act1 = new SequenceAction();
+        Vector3 last = pulsePoints[0];
+
+        // Starts at 1 because index 0 is only the starting scale; pulseInterval needs an entry at
+        // every index reached here.
+        for(int i = 1; i < pulsePoints.Length - 1; i++)
+        {
+            Action action = new ScaleAction(gameObject, last, pulsePoints[i], pulseInterval[i], smooth);
+            last = pulsePoints[i];
+
+            act1.AddAction(action);
+        }
+
+        // Queues this method again once the scaling steps finish, so the pulse repeats
+        // indefinitely.
+        Action act2 = new CallbackAction(repeatScalingActions);
+        act1.AddAction(act2);
+
+        ActionManager.Inst().AddAction(act1);
+	}
+}
