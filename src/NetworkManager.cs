@@ -7,9 +7,9 @@ using System;
 public class NetworkManager : MonoBehaviour {
 
     /// <summary>
-    /// The score is appended directly after "score=".
+    /// The score is appended directly after "score=". The scene points it at its score server.
     /// </summary>
-    private string BaseUrl = "https://scores.example/spacejelly?score=";
+    public string BaseUrl = "https://scores.example/spacejelly?score=";
     private int retryTimes = 3;
 
     public Text serverText;

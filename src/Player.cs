@@ -155,7 +155,7 @@ public class Player : MonoBehaviour {
 
 	void FixedUpdate () {
 		// Nothing moves until play starts.
-		if (sManager.gState == GameState.Start) {
+		if (sManager.gState == GameState.Initial) {
 			return;
 		}
 		Shake ();

@@ -246,6 +246,7 @@ public class UIManager : MonoBehaviour {
     }
 
     public void OnGlobalHighScore() {
+        newRecordText.text = "New World Record!";
     }
 
     public void ShowLocalHighScore(int score) {
