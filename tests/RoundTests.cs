@@ -158,12 +158,13 @@ public class RoundTests
         bool transition = false;
         Host.StepUntil(() => (transition |= Engine.Objects.Any(o => o.name == "Transition")) && MainScene.Current != s, 2);
         MainScene next = MainScene.Current;
-        Engine.Step();
+        Engine.Run(0.1f);
         Assert.Equal("0", next.ui.scoreText.text);
         Assert.Equal("7", next.ui.localHighScore.text);
         Assert.Equal(GameState.Initial, next.state.gState);
         Assert.True(next.startButton.activeSelf);
         Assert.True(s.ui == null);
+        Assert.DoesNotContain(Engine.Objects, o => o.name == "AutoFade");
 
         // Logged in, the new round starts at once.
         FacebookInfo.logged = true;
