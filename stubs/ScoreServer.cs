@@ -60,7 +60,8 @@ public sealed class ScoreServer : IDisposable
         lock (scores)
         {
             scores.Add((score, query["name"] ?? string.Empty));
-            var best = scores.First(s => s.score == scores.Max(m => m.score));
+            int max = scores.Max(s => s.score);
+            var best = scores.First(s => s.score == max);
             double ratio = scores.Count(s => s.score <= score) / (double)scores.Count;
             return best.score + "_" + ratio.ToString(CultureInfo.InvariantCulture) + "_" + best.name;
         }

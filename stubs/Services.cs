@@ -86,7 +86,8 @@ namespace UnityEngine
             pixels = new byte[width * height * 3];
         }
 
-        public static Texture2D whiteTexture { get { return new Texture2D(4, 4, TextureFormat.RGB24, false); } }
+        static readonly Texture2D white = new Texture2D(4, 4, TextureFormat.RGB24, false);
+        public static Texture2D whiteTexture { get { return white; } }
 
         // The renderer draws nothing, so the screen read here is blank.
         public void ReadPixels(Rect source, int destX, int destY) { }
