@@ -130,8 +130,10 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            // Only an object turned on can have components still waiting for Awake.
+            bool turnedOn = value && !activeSelf;
             activeSelf = value;
-            Engine.AwakeAll();
+            if (turnedOn) { Engine.AwakeAll(); }
         }
 
         public T GetComponent<T>() where T : Component { return components.OfType<T>().FirstOrDefault(); }

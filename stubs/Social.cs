@@ -124,9 +124,7 @@ public static class FB
 
     public static void API(string query, HttpMethod method, FacebookDelegate callback, WWWForm form)
     {
-        Dictionary<string, string> fields = new Dictionary<string, string>(form.fields);
-        byte[] image = form.files.Values.FirstOrDefault();
-        callback(Answer(query, method, fields, image));
+        callback(Answer(query, method, form.fields, form.files.Values.FirstOrDefault()));
     }
 
     public static void API(string query, HttpMethod method, FacebookDelegate callback, Dictionary<string, string> formData)
