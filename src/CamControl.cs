@@ -31,6 +31,7 @@ public class CamControl : MonoBehaviour {
 	{
 		if(instance != null){
 		    Destroy(this.gameObject);
+		    return;
 		}
 		instance = this;
 

@@ -377,6 +377,7 @@ public class FacebookManager : MonoBehaviour {
             tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
             tex.Apply();
 
+            if (screenshot != null) { Destroy(screenshot); }
             screenshot = tex;
             UIManager.Instance.ShowEndButtons();
             UIManager.Instance.SetScreenshot(screenshot);
@@ -523,14 +524,14 @@ public class FacebookManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns 1 when there are no records or none for this app.
+    /// Returns 0 when there are no records or none for this app.
     /// </summary>
     private int GetJellyRollScore(FBResult result)
     {
         Dictionary<string, object> resultDict = Json.Deserialize (result.Text) as Dictionary<string, object>;
         var datalist = (resultDict == null) ? null : (List<object>)resultDict ["data"];
         if (datalist == null || datalist.Count < 1) {
-            return 1;
+            return 0;
         }
 
         foreach (Dictionary<string, object> record in datalist) {
@@ -540,7 +541,7 @@ public class FacebookManager : MonoBehaviour {
                 return Convert.ToInt32(record["score"]);
             }
         }
-        return 1;
+        return 0;
     }
 
     /// <summary>

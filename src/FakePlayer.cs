@@ -17,6 +17,7 @@ public class FakePlayer : MonoBehaviour {
         if (instance != null)
         {
             Destroy(gameObject);
+            return;
         }
 
         instance = this;

@@ -46,11 +46,11 @@ public class NetworkManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Compares against localScore read in Start. This field is not updated here.
+    /// Compares against the stored best, which may have changed since localScore was read in Start.
     /// </summary>
     public void HighestLocalScore(int score)
     {
-        if (localScore < score) {
+        if (PlayerPrefs.GetInt ("localHighScore") < score) {
             PlayerPrefs.SetInt ("localHighScore", score);
         }
     }
@@ -73,7 +73,7 @@ public class NetworkManager : MonoBehaviour {
             // ratio 87, since the cast truncates.
             string[] results = result.Split(new string[]{"_"}, StringSplitOptions.None);
             int max = int.Parse(results[0]);
-            int ratio = (int) (float.Parse(results[1]) * 100);
+            int ratio = (int) (float.Parse(results[1], System.Globalization.CultureInfo.InvariantCulture) * 100);
 
             string name = results[2];
 

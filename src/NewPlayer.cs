@@ -85,8 +85,8 @@ public class NewPlayer : MonoBehaviour {
 				// The block is unparented before the pivot moves so it keeps its world pose and
 				// the jump does not drag it along.
 				transform.parent = null;
-				// The pivot moves right by the grounded side's length to the next corner.
-				currentPos += Vector3.right * transform.localScale.x;
+				// The pivot moves right by the length of the side that lands, to the next corner.
+				currentPos += Vector3.right * transform.localScale.y;
 				currentAngle.z = 0;
 				theRightBotAxis.transform.localPosition = currentPos;
 				theRightBotAxis.transform.localRotation = currentAngle;
@@ -100,7 +100,7 @@ public class NewPlayer : MonoBehaviour {
 		} else {
 			if( accoRotate >= transform.localScale.y ) {
 				transform.parent = null;
-				currentPos += Vector3.right * transform.localScale.y;
+				currentPos += Vector3.right * transform.localScale.x;
 				currentAngle.z = 0;
 				theRightBotAxis.transform.localPosition = currentPos;
 				theRightBotAxis.transform.localRotation = currentAngle;

@@ -25,7 +25,7 @@ public class Pulse : MonoBehaviour
 
         // Starts at 1 because index 0 is only the starting scale; pulseInterval needs an entry at
         // every index reached here.
-        for(int i = 1; i < pulsePoints.Length - 1; i++)
+        for(int i = 1; i < pulsePoints.Length; i++)
         {
             Action action = new ScaleAction(gameObject, last, pulsePoints[i], pulseInterval[i], smooth);
             last = pulsePoints[i];

@@ -26,8 +26,9 @@ public class SkylineManager : MonoBehaviour {
 		for( var i = 0; i < numberOfObjects; i++) {
 			rowQueue.Enqueue( new Row(this) );
 		}
-		// Each Row already laid itself out when built, so this second pass moves nextPosition on a
-		// second time for every row.
+		// Each Row already laid itself out when built, so this second pass lays them out again from
+		// startPosition.
+		nextPosition = startPosition;
 		foreach( Row rw in rowQueue) {
 			rw.recycleRow();
 		}
@@ -71,9 +72,12 @@ public class Row {
 		numObjects = (int) Mathf.Floor(Random.Range (1, manager.maxNumPerRow + 1));
 		Transform[] newObjects = new Transform[numObjects];
 		// Existing transforms are reused and only the missing ones are instantiated; when the row
-		// shrinks, the extra objects drop out of the array but remain in the scene.
+		// shrinks, the extra objects are destroyed.
 		for( var i = 0; i < Mathf.Min(newObjects.Length, objects.Length); i++ ) {
 			newObjects[i] = objects[i];
+		}
+		for( var i = newObjects.Length; i < objects.Length; i++ ) {
+			Object.Destroy(objects[i].gameObject);
 		}
 		for( var i = Mathf.Min(newObjects.Length, objects.Length); i < newObjects.Length; i++) {
 			newObjects[i] = manager.createPrefab();

@@ -121,8 +121,8 @@ public class ThemeManager : MonoBehaviour
         // themeLastTime sets how long each theme holds, measured from the last switch.
         if (passedTime > themeLastTime)
         {
-            // The next index wraps modulo cubesColor.Length-1.
-            SwitchTheme((int)((curThemeIdx + 1) % (cubesColor.Length-1)));
+            // The next index wraps modulo cubesColor.Length.
+            SwitchTheme((int)((curThemeIdx + 1) % cubesColor.Length));
         }
     }
 }

@@ -281,17 +281,17 @@ public class UIManager : MonoBehaviour {
     }
 
     private void Awake() {
-        // A second manager destroys its own object, yet the next line still assigns it as
-        // instance; its OnDestroy then sets instance to null.
+        // A second manager destroys its own object and leaves the instance as it is.
         if (null != instance && instance != this) {
             Destroy (gameObject);
+            return;
         }
 
         instance = this;
     }
 
     private void OnDestroy() {
-        instance = null;
+        if (instance == this) { instance = null; }
     }
 
     void Start () {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -18,6 +19,10 @@ public class RoundTests
         Assert.True(s.startButton.activeSelf);
         Engine.Run(0.2f);
         Assert.False(s.startButton.activeSelf || s.logo.activeSelf || s.loginButton.activeSelf);
+        // A second UIManager removes itself and leaves the scene's one in place.
+        new GameObject("Copy").AddComponent<UIManager>();
+        Engine.Step();
+        Assert.Same(s.ui, UIManager.Instance);
 
         // A stored best of 2 or more skips the tutorial.
         PlayerPrefs.SetInt("localHighScore", 2);
@@ -102,6 +107,9 @@ public class RoundTests
     public void GameOverReportsTheScoreAndShowsTheWorldRanking()
     {
         MainScene s = Host.Launch();
+        // A device that writes decimals with a comma reads the server's ratio all the same.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Assert.Null(new WWW("http://127.0.0.1:" + Host.Server.Port + "/report?score=5&name=Ann").error);
         Play.Command("start");
         Host.StepUntil(() => s.state.gState == GameState.GameOver);
@@ -125,6 +133,7 @@ public class RoundTests
         Engine.Step();
         Assert.Equal("You defeated 100% people around the world!", s.ui.percentageInfo.text);
         Assert.Equal("New World Record!", s.ui.newRecordText.text);
+        CultureInfo.CurrentCulture = culture;
     }
 
     [Fact]
@@ -180,6 +189,9 @@ public class RoundTests
     {
         MainScene s = Host.Launch();
         Camera camera = s.cam.GetComponent<Camera>();
+        new GameObject("Copy").AddComponent<CamControl>();
+        Engine.Step();
+        Assert.Same(s.cam, CamControl.Instance);
         Play.Command("start");
         Engine.Run(6);
         Vector3 jelly = s.jelly.transform.position;
@@ -222,11 +234,11 @@ public class RoundTests
         Near(t.scoreColors[1], s.ui.scoreText.color);
         Near(t.replayButtonColors[1], s.restartButton.GetComponent<UnityEngine.UI.Image>().color);
         Engine.Run(t.themeLastTime - t.bgColorDuration);
-        Assert.Equal(0, t.curThemeIdx);
+        Assert.Equal(2, t.curThemeIdx);
         s.state.switchState(GameState.GameOver);
         Engine.Run(2 * t.themeLastTime);
-        Assert.Equal(0, t.curThemeIdx);
-        Near(t.cubesColor[0], t.runnerMat.GetColor("_Color"));
+        Assert.Equal(2, t.curThemeIdx);
+        Near(t.cubesColor[2], t.runnerMat.GetColor("_Color"));
     }
 
     [Fact]
@@ -242,5 +254,12 @@ public class RoundTests
         Assert.InRange(moved.Count, 1, 4);
         Assert.All(moved, o => Assert.True(o.transform.position.x >= front));
         Assert.True(s.skyline.nextPosition.x >= front + SkylineManager.stepMin);
+        // Rows recycled again and again keep none of the boxes that they dropped.
+        for (int i = 0; i < 40; i++)
+        {
+            Host.Pivot(s).position = new Vector3(s.skyline.nextPosition.x + s.skyline.recycleOffset, 0, 0);
+            Engine.Step();
+        }
+        Assert.InRange(Engine.Objects.Count(o => o.name == "Box(Clone)"), 10, 40);
     }
 }

@@ -16,15 +16,14 @@ public class ScriptTests
     {
         GameObject logo = Fresh("Logo");
         Pulse pulse = logo.AddComponent<Pulse>();
-        pulse.pulsePoints = new[] { new Vector3(1, 1, 1), new Vector3(2, 2, 2), new Vector3(1, 1, 1), new Vector3(5, 5, 5) };
-        pulse.pulseInterval = new[] { 0f, 0.2f, 0.2f, 0f };
+        pulse.pulsePoints = new[] { new Vector3(1, 1, 1), new Vector3(2, 2, 2), new Vector3(1, 1, 1), new Vector3(3, 3, 3) };
+        pulse.pulseInterval = new[] { 0f, 0.2f, 0.2f, 0.2f };
         for (int round = 0; round < 2; round++)
         {
             Host.StepUntil(() => logo.transform.localScale.x > 1.9f, 1);
             Host.StepUntil(() => logo.transform.localScale.x < 1.05f, 1);
+            Host.StepUntil(() => logo.transform.localScale.x > 2.95f, 1);
         }
-        Engine.Run(2);
-        Assert.InRange(logo.transform.localScale.x, 1f, 2f);
     }
 
     [Fact]
@@ -47,22 +46,23 @@ public class ScriptTests
     public void NewPlayerTipsOverItsCornerAndStretches()
     {
         GameObject block = Fresh("Block");
+        block.transform.localScale = new Vector3(1.5f, 1, 1);
         NewPlayer p = block.AddComponent<NewPlayer>();
         Engine.Step();
         Transform pivot = block.transform.parent;
-        Assert.InRange(pivot.position.x, 0.45f, 0.5f);
+        Assert.InRange(pivot.position.x, 0.7f, 0.75f);
         Assert.Equal(-0.5f, pivot.position.y, 4);
-        // While turning the pivot drifts left; at the tip it jumps right by the side on the ground.
+        // While turning the pivot drifts left; at the tip it jumps right by the side that lands.
         float last = pivot.position.x;
         Host.StepUntil(() => { bool tipped = pivot.position.x > last; if (!tipped) { last = pivot.position.x; } return tipped; }, 2);
         Assert.Equal(last - 0.02f + 1f, pivot.position.x, 3);
         Assert.InRange(block.transform.eulerAngles.z, 260f, 290f);
         Engine.SetMouseButton(0, true);
         Engine.Run(0.5f);
-        Assert.True(block.transform.localScale.x > 1.3f);
+        Assert.True(block.transform.localScale.x > 1.9f);
         Engine.SetMouseButton(0, false);
         Engine.SetMouseButton(1, true);
-        Engine.Run(0.5f);
+        Engine.Run(1);
         Assert.True(block.transform.localScale.x < 1.1f);
     }
 
@@ -70,7 +70,11 @@ public class ScriptTests
     public void FakePlayerLiftsOnSpaceAndSinksBack()
     {
         GameObject fake = Fresh("Fake");
-        fake.AddComponent<FakePlayer>();
+        FakePlayer first = fake.AddComponent<FakePlayer>();
+        Engine.Step();
+        new GameObject("Copy").AddComponent<FakePlayer>();
+        Engine.Step();
+        Assert.Same(first, FakePlayer.Instace);
         Engine.PressKey(KeyCode.Space);
         Engine.Run(1);
         float lifted = fake.transform.position.y;

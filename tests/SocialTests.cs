@@ -66,6 +66,12 @@ public class SocialTests
         Assert.Equal(12, PlayerPrefs.GetInt("localHighScore"));
         Assert.Equal("New Record!", s.ui.newRecordText.text);
         Assert.Equal(12, FB.Scores.Single(r => r.UserId == "1").Score);
+
+        // A shorter run later in the session keeps that best.
+        Play.Command("start");
+        Host.StepUntil(() => s.state.gState == GameState.GameOver);
+        Assert.InRange(s.level.score, 1, 11);
+        Assert.Equal(12, PlayerPrefs.GetInt("localHighScore"));
     }
 
     [Fact]
