@@ -39,7 +39,7 @@ public static class FacebookInfo
         return publishAction;
     }
 
-    public static void SetPubliashAction()
+    public static void SetPublishAction()
     {
         publishAction = true;
     }

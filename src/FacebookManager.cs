@@ -14,7 +14,7 @@ using Facebook.MiniJSON;
 public class FacebookManager : MonoBehaviour {
 
     private string INVITATION_MSG = "Have you tried JellyRoll yet? This game is so fun! Join me, Let's roll!";
-    private string INVITATION_TITILE = "It's Jell-oll time!";
+    private string INVITATION_TITLE = "It's Jell-oll time!";
     /// <summary>
     /// JSON array of request filters, parsed in InviteFriends and passed to FB.AppRequest.
     /// </summary>
@@ -102,7 +102,7 @@ public class FacebookManager : MonoBehaviour {
     public void GetFriendsScore()
     {
         if (FB.IsLoggedIn) {
-            FB.API ("/" + FB.AppId + "/scores", HttpMethod.GET, OnGetFrindsScore);
+            FB.API ("/" + FB.AppId + "/scores", HttpMethod.GET, OnGetFriendsScore);
         }     
     }
 
@@ -131,7 +131,7 @@ public class FacebookManager : MonoBehaviour {
                 throw new Exception("JSON Parse error");
             }
         }
-        FB.AppRequest(INVITATION_MSG, null, filters, null, null, "{}", INVITATION_TITILE, null);
+        FB.AppRequest(INVITATION_MSG, null, filters, null, null, "{}", INVITATION_TITLE, null);
     }
     #endregion
 
@@ -296,7 +296,7 @@ public class FacebookManager : MonoBehaviour {
                 // logged.
                 if (perm.ContainsKey (FacebookInfo.PERMISSION) && perm [FacebookInfo.PERMISSION].ToString () == FacebookInfo.PUBLISH_ACTIONS) {
                     if(perm.ContainsKey (FacebookInfo.STATUS) && perm [FacebookInfo.STATUS].ToString () == FacebookInfo.PERM_GRANTED) {
-                        FacebookInfo.SetPubliashAction ();
+                        FacebookInfo.SetPublishAction ();
                     }
                 }
             }
@@ -455,7 +455,7 @@ public class FacebookManager : MonoBehaviour {
     #endregion
 
     #region Get Friend Score
-    private void OnGetFrindsScore(FBResult result)
+    private void OnGetFriendsScore(FBResult result)
     {   
         if (!String.IsNullOrEmpty (result.Error))
         {

@@ -3,7 +3,7 @@ using UnityEngine;
 public class FakePlayer : MonoBehaviour {
 
     private static FakePlayer instance;
-    public static FakePlayer Instace
+    public static FakePlayer Instance
     {
         get { return instance; }
         set { instance = value; }

@@ -40,7 +40,7 @@ public class UIManager : MonoBehaviour {
     public GameObject friendPictures;
 
     private static UIManager instance = null;
-    private string SHARE_SUCESS = "Shared successfully to your timeline.";
+    private string SHARE_SUCCESS = "Shared successfully to your timeline.";
     private string SHARE_FAIL = "Failed to share :(";
     private int MAX_NAME_LENGTH = 12;
     /// <summary>
@@ -126,7 +126,7 @@ public class UIManager : MonoBehaviour {
     public void ShowShareResult(bool success) {
         string msg = SHARE_FAIL;
         if (success) {
-            msg = SHARE_SUCESS;
+            msg = SHARE_SUCCESS;
         }
         shareResult.GetComponent<Text>().text = msg;
         shareScoreDialog.SetActive(false);
@@ -163,7 +163,7 @@ public class UIManager : MonoBehaviour {
     public void ShowLeaderBoard() {
         // Pictures are applied before the board is shown, using whatever is cached by now;
         // pictures cached later are not shown until the next open.
-        ShowFrinedPicture();
+        ShowFriendPicture();
         // Invite is offered only to logged-in players; the login tip is shown only to those who
         // are not.
         inviteButton.SetActive(FB.IsLoggedIn);
@@ -217,7 +217,7 @@ public class UIManager : MonoBehaviour {
         }
     }
 
-    public void ShowFrinedPicture() {
+    public void ShowFriendPicture() {
         int counter = 0;
         foreach (string id in friendRanking) {
             Sprite profilePicture = GetFriendPicture(id);

@@ -74,7 +74,7 @@ public class ScriptTests
         Engine.Step();
         new GameObject("Copy").AddComponent<FakePlayer>();
         Engine.Step();
-        Assert.Same(first, FakePlayer.Instace);
+        Assert.Same(first, FakePlayer.Instance);
         Engine.PressKey(KeyCode.Space);
         Engine.Run(1);
         float lifted = fake.transform.position.y;
