@@ -22,15 +22,15 @@ public class EyeController : MonoBehaviour {
 
 	void Update () 
     {
-        Vector3 temp = transform.localScale;
-        Vector3 temp2 = transform.localPosition;
+        Vector3 scale = transform.localScale;
+        Vector3 position = transform.localPosition;
 
         // Eye height shrinks as the runner widens: a runner x scale of 2 halves the starting y
         // scale. The x offset grows by modifier per unit of runner scale.
-        temp.y = initialScale.y / runner.transform.localScale.x;
-        temp2.x = initialPos.x + runner.transform.localScale.x * modifier;
+        scale.y = initialScale.y / runner.transform.localScale.x;
+        position.x = initialPos.x + runner.transform.localScale.x * modifier;
 
-        transform.localPosition = temp2;
-        transform.localScale = temp;
+        transform.localPosition = position;
+        transform.localScale = scale;
 	}
 }

@@ -479,15 +479,15 @@ public class FacebookManager : MonoBehaviour {
         foreach (Dictionary<string, object> record in datalist) {
             if(((Dictionary<string, object>)record["application"])["name"].Equals(APP_NAME))
             {
-                var factdict = new Dictionary<string, string>();
-                factdict["score"] = record["score"].ToString();
-                factdict["username"] = ((Dictionary<string, object>)record["user"])["name"].ToString();
+                var scoreDict = new Dictionary<string, string>();
+                scoreDict["score"] = record["score"].ToString();
+                scoreDict["username"] = ((Dictionary<string, object>)record["user"])["name"].ToString();
                 string id = ((Dictionary<string, object>)record["user"])["id"].ToString();
-                factdict["id"] = id;
+                scoreDict["id"] = id;
 
                 LoadFBProfilePicture(MY_PROFILE_URI, OnLoadPicture, String.Empty);
 
-                returnResult.Add(factdict);
+                returnResult.Add(scoreDict);
                 // A friend's picture is fetched only when the UI has not cached it.
                 if(!UIManager.Instance.CachedFriendPicture(id))
                 {

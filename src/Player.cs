@@ -128,18 +128,18 @@ public class Player : MonoBehaviour {
 			// The shake fades linearly from WidthFactor down to zero as the counter climbs from 0
 			// to AnimSec.
 			float width = WidthFactor * (AnimSec - accoRotate) / AnimSec;
-			float oP1 = width * Mathf.Sin ((AnimSec / Mathf.PI / 2) * accoRotate);
+			float shakeOffset = width * Mathf.Sin ((AnimSec / Mathf.PI / 2) * accoRotate);
 			// The counter runs at Frequency per second, so with 24 and 60 the shake lasts about
 			// 2.5 s.
 			accoRotate += Frequency * Time.deltaTime;
 
-			transform.Translate ((angle > 90 ? 1 : -1) * Vector3.up * oP1 * (1f / maxX) / 2f * Time.deltaTime, Space.World);
-			theScale.y += oP1 * (1f / maxX) * Time.deltaTime;
-			theScale.x -= oP1 * Time.deltaTime;
+			transform.Translate ((angle > 90 ? 1 : -1) * Vector3.up * shakeOffset * (1f / maxX) / 2f * Time.deltaTime, Space.World);
+			theScale.y += shakeOffset * (1f / maxX) * Time.deltaTime;
+			theScale.x -= shakeOffset * Time.deltaTime;
 			
 			centerToPlayer = Vector3.Normalize (center - playerPos);
 			angle = Vector3.Angle (centerToPlayer, transform.right);				
-			transform.Translate ((angle > 90 ? -1 : 1) * Vector3.right * oP1 / 2f * Time.deltaTime, Space.World);
+			transform.Translate ((angle > 90 ? -1 : 1) * Vector3.right * shakeOffset / 2f * Time.deltaTime, Space.World);
 		}
 		
 		transform.localScale = theScale;
@@ -229,8 +229,8 @@ public class Player : MonoBehaviour {
 							
 							// play sound
 							PlayBounce ();
-							GameObject pp = (GameObject)Instantiate (landParticle, theRightBotAxis.transform.localPosition, Quaternion.identity);
-							Destroy (pp, 2f);
+							GameObject particle = (GameObject)Instantiate (landParticle, theRightBotAxis.transform.localPosition, Quaternion.identity);
+							Destroy (particle, 2f);
 						} else {
 							theAs.PlayOneShot (GameOverSfx);
 							sManager.switchState (GameState.GameOver);
@@ -253,8 +253,8 @@ public class Player : MonoBehaviour {
 							
 							// play sound
 							PlayBounce ();
-							GameObject pp = (GameObject)Instantiate (landParticle, theRightBotAxis.transform.localPosition, Quaternion.identity);
-							Destroy (pp, 2f);
+							GameObject particle = (GameObject)Instantiate (landParticle, theRightBotAxis.transform.localPosition, Quaternion.identity);
+							Destroy (particle, 2f);
 						} else {
 							theAs.PlayOneShot (GameOverSfx);
 							sManager.switchState (GameState.GameOver);

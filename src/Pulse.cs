@@ -20,7 +20,7 @@ public class Pulse : MonoBehaviour
             return;
         }
 
-        SequenceAction act1 = new SequenceAction();
+        SequenceAction sequence = new SequenceAction();
         Vector3 last = pulsePoints[0];
 
         // Starts at 1 because index 0 is only the starting scale; pulseInterval needs an entry at
@@ -30,14 +30,14 @@ public class Pulse : MonoBehaviour
             Action action = new ScaleAction(gameObject, last, pulsePoints[i], pulseInterval[i], smooth);
             last = pulsePoints[i];
 
-            act1.AddAction(action);
+            sequence.AddAction(action);
         }
 
         // Queues this method again once the scaling steps finish, so the pulse repeats
         // indefinitely.
-        Action act2 = new CallbackAction(repeatScalingActions);
-        act1.AddAction(act2);
+        Action repeat = new CallbackAction(repeatScalingActions);
+        sequence.AddAction(repeat);
 
-        ActionManager.Inst().AddAction(act1);
+        ActionManager.Inst().AddAction(sequence);
 	}
 }

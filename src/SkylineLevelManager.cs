@@ -74,16 +74,15 @@ public class SkylineLevelManager : MonoBehaviour {
 				// included.
 				if( lb.prefab.position.x - lb.prefab.localScale.x / 2f <= axisx ){
 					if( lb.prefab.position.x + lb.prefab.localScale.x / 2f >= axisx ){
-						// isGap marks a block already scored, so a second landing on the same roof
-						// adds no point.
-						if( lb.isGap == false && stateManager.gState == GameState.Play){
+						// A second landing on a roof already scored adds no point.
+						if( lb.isScored == false && stateManager.gState == GameState.Play){
 							score = score + 1;
 							scoreText.text = score.ToString();
 							// The tutorial stays up for the first point.
 							if(score > 1){
 								UIManager.Instance.HideTutorial();
 							}
-							lb.isGap = true;
+							lb.isScored = true;
 						}
 
 						return true;
@@ -128,19 +127,19 @@ public class SkylineLevelManager : MonoBehaviour {
 
 public class LevelBlock {
 	public Transform prefab;
-	public bool isGap; // has it been scored already?
+	public bool isScored; // has it been scored already?
 	private SkylineLevelManager manager;
 
-	public LevelBlock(Transform prefab, bool isGap, SkylineLevelManager manager) {
+	public LevelBlock(Transform prefab, bool isScored, SkylineLevelManager manager) {
 		this.prefab = prefab;
-		this.isGap = isGap;
+		this.isScored = isScored;
 		this.manager = manager;
 	}
 
 	public LevelBlock recycle() {
 		prefab.localPosition = manager.nextPosition;
 		prefab.localScale = manager.nextScale;
-		isGap = false;
+		isScored = false;
 		return this;
 	}
 }
