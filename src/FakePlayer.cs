@@ -43,6 +43,6 @@ public class FakePlayer : MonoBehaviour {
         if (acc > 0)
             transform.position += Vector3.up * acc / 10 * Time.deltaTime;
         else if (transform.position.y > 0)
-            transform.position -= Vector3.up * 1 * Time.deltaTime;
+            transform.position -= Vector3.up * Time.deltaTime;
 	}
 }

@@ -53,7 +53,6 @@ public class Player : MonoBehaviour {
 		RelaxEyes ();
 
 		Vector3 theScale = transform.localScale;
-		Vector3 thePos = transform.localPosition;
 
 		if( theScale.x <= maxX ) {
 			theScale.x += ScaleSpeed * Time.deltaTime;
@@ -94,7 +93,6 @@ public class Player : MonoBehaviour {
 		StretchEyes ();
 
 		Vector3 theScale = transform.localScale;
-		Vector3 thePos = transform.localPosition;
 		if( theScale.x >= minX ) {
 			Vector3 center = theRightBotAxis.transform.localPosition;
 			Vector3 playerPos = transform.position;
@@ -118,7 +116,6 @@ public class Player : MonoBehaviour {
 	void Shake(){
 
 		Vector3 theScale = transform.localScale;
-		Vector3 thePos = transform.localPosition;
 
 		if (accoRotate < AnimSec) {
 			Vector3 center = theRightBotAxis.transform.localPosition;

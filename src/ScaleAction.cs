@@ -13,7 +13,7 @@ public class ScaleAction : Action
 
     private float passedTime;
 
-    private Vector3 curVelocity = new Vector3(0, 0, 0);
+    private Vector3 curVelocity = Vector3.zero;
 
     public ScaleAction(GameObject target_, Vector3 fromScale_, Vector3 toScale_, float duration_, bool smooth_ = false)
     {

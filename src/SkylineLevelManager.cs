@@ -59,9 +59,9 @@ public class SkylineLevelManager : MonoBehaviour {
 	public void updateLevel() {
 		Vector3 runner_pos = runner.transform.parent.position;
 		if (runner_pos.x > thresholds[curLevel]) {
-			// curLevel is raised in place, then clamped at maxLevel; thresholds and the speed
+			// curLevel goes up one, clamped at maxLevel; thresholds and the speed
 			// arrays need maxLevel+1 entries.
-			curLevel = Mathf.Min(curLevel += 1,maxLevel);
+			curLevel = Mathf.Min(curLevel + 1,maxLevel);
 			runner.GetComponent<Player> ().ScaleSpeed = angleSpeeds [curLevel] * angleSpeedToScaleSpeedRatio [curLevel];
 		}
 	}

@@ -69,7 +69,7 @@ public class Row {
 	public void recycleRow() {
 		// The int overload of Random.Range leaves out its max, so the +1 gives 1..maxNumPerRow
 		// boxes.
-		numObjects = (int) Mathf.Floor(Random.Range (1, manager.maxNumPerRow + 1));
+		numObjects = Random.Range (1, manager.maxNumPerRow + 1);
 		Transform[] newObjects = new Transform[numObjects];
 		// Existing transforms are reused and only the missing ones are instantiated; when the row
 		// shrinks, the extra objects are destroyed.

@@ -122,7 +122,7 @@ public class ThemeManager : MonoBehaviour
         if (passedTime > themeLastTime)
         {
             // The next index wraps modulo cubesColor.Length.
-            SwitchTheme((int)((curThemeIdx + 1) % cubesColor.Length));
+            SwitchTheme((curThemeIdx + 1) % cubesColor.Length);
         }
     }
 }

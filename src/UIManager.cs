@@ -83,7 +83,7 @@ public class UIManager : MonoBehaviour {
         float height = screenshotImage.rectTransform.rect.height;
         // Width follows the screen's aspect ratio at the image's current height, e.g. 1080x1920
         // screen and height 400 gives width 225.
-        float width = ((float)Screen.width * 1/Screen.height) * height;
+        float width = (float)Screen.width / Screen.height * height;
 
         screenshotImage.rectTransform.sizeDelta = new Vector2(width, height);
         screenshotImage.sprite = spr;
@@ -185,7 +185,7 @@ public class UIManager : MonoBehaviour {
             name += "..";
         }
 
-        championName.text = name;;
+        championName.text = name;
         championScore.text = score.ToString();
     }
 
