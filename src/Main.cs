@@ -11,8 +11,7 @@ public class Main : MonoBehaviour {
     void CreateBlock()
     {
         for (int i = 0; i < 12; i++) {
-            GameObject temp = Instantiate(oneTerrain, Vector3.right * i, Quaternion.identity) as GameObject;
-            theTerrain.Add(temp);
+            theTerrain.Add(Instantiate(oneTerrain, Vector3.right * i, Quaternion.identity));
         }
     }
 

@@ -100,14 +100,11 @@ public class ThemeManager : MonoBehaviour
 
         // Button and score colours follow bgColorDuration, so they finish with the background
         // gradient.
-        Color shareCol = Color.Lerp(shareButtonColors[preThemeIdx], shareButtonColors[curThemeIdx], passedTime / bgColorDuration);
-        shareButtonTxt.color = shareCol;
+        shareButtonTxt.color = Color.Lerp(shareButtonColors[preThemeIdx], shareButtonColors[curThemeIdx], passedTime / bgColorDuration);
 
-        Color replayCol = Color.Lerp(replayButtonColors[preThemeIdx], replayButtonColors[curThemeIdx], passedTime / bgColorDuration);
-        replayButtonImg.color = replayCol;
+        replayButtonImg.color = Color.Lerp(replayButtonColors[preThemeIdx], replayButtonColors[curThemeIdx], passedTime / bgColorDuration);
 
-        Color leaderCol = Color.Lerp(leaderboardBtnColors[preThemeIdx], leaderboardBtnColors[curThemeIdx], passedTime / bgColorDuration);
-        leaderboardImg.color = leaderCol;
+        leaderboardImg.color = Color.Lerp(leaderboardBtnColors[preThemeIdx], leaderboardBtnColors[curThemeIdx], passedTime / bgColorDuration);
 
         tempCol = Color.Lerp(scoreColors[preThemeIdx], scoreColors[curThemeIdx], passedTime / bgColorDuration);
         UIManager.Instance.scoreText.color = tempCol;
