@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 9: a round played through the example's scenes and commands.</summary>
+/// <summary>A round played through the example's scenes and commands.</summary>
 public class RoundTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 15 to 19: each script on the few objects it needs, stepped as the engine would.</summary>
+/// <summary>Each script on the few objects it needs, stepped as the engine would.</summary>
 public class ScriptTests
 {
     static GameObject Fresh(string name)

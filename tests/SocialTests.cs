@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10 to 14: the social network, through the example's scenes and commands.</summary>
+/// <summary>The social network, through the example's scenes and commands.</summary>
 public class SocialTests
 {
     static void Friend(string id, string name, long score)
