@@ -93,7 +93,7 @@ public static class FB
     public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity, string authResponse)
     {
         IsInitialized = true;
-        if (onInitComplete != null) { onInitComplete(); }
+        onInitComplete();
     }
 
     public static void ActivateApp() { }
@@ -108,13 +108,12 @@ public static class FB
             granted.UnionWith(scope.Split(',').Select(p => p.Trim()));
         }
         string text = IsLoggedIn ? JsonSerializer.Serialize(new { user_id = UserId, access_token = AccessToken }) : "{\"cancelled\":true}";
-        if (callback != null) { callback(new FBResult(text)); }
+        callback(new FBResult(text));
     }
 
     public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate callback)
     {
         Requests.Add((message, title, filters));
-        if (callback != null) { callback(new FBResult(JsonSerializer.Serialize(new { request = Requests.Count.ToString() }))); }
     }
 
     public static void API(string query, HttpMethod method, FacebookDelegate callback)
